@@ -1,0 +1,21 @@
+using System.Collections;
+
+using UnityEngine;
+
+public class SecondBombWithAndGates : GameScriptBehaviour
+{
+    public Circuit Board;
+    public DetonationBox Detonator;
+
+    public override Coroutine RunScript(System.Action<WinLoseState> winLoseCallback)
+    {
+        return StartCoroutine(RunScriptCr(winLoseCallback));
+    }
+
+    IEnumerator RunScriptCr(System.Action<WinLoseState> winLoseCallback)
+	{
+        Board.Heartbeats = true; // If bombs aren't ticking, it's not a bomb.
+
+        yield return Detonator.WaitUntilDisarmedOrDetonated(winLoseCallback);
+    }
+}

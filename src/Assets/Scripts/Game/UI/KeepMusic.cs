@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class KeepMusic : MonoBehaviour {
+    void Start() {
+        DontDestroyOnLoad(gameObject);
+    }
+    
+    void Update() {
+    
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OpenBrowser : MonoBehaviour {
+   public void OpenBrowserPage(string aPage) {
+        Application.OpenURL(aPage);
+   }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Polyline : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
