@@ -100,6 +100,11 @@ public class MeshBuilder
 		Colors.Add(aColor);
 	}
 
+    public void AddVert(Vector3 aPos, Vector3 aNormal, Vector2 aUV)
+    {
+        AddVert(aPos, aNormal, aUV, new Color32(255, 255, 255, 255));
+    }
+
     public void AddVert(Vector3 aVert, Vector3 aNormal, Vector2 aUVs, Vector2 aUV2s, Color32 aColor)
     {
         if (Tangents != null)

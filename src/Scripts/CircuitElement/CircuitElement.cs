@@ -133,6 +133,13 @@ public struct OutConnection
 	}
 }
 
+public struct InputState
+{
+	public CircuitElement Input;
+	public int ConnectorIndex;
+	public bool State;
+}
+
 // NOTE: This methods are used by the editor, so they should always work
 public static class CircuitryEditorUtils
 {

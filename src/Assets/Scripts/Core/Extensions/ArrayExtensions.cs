@@ -20,4 +20,9 @@ public static class ArrayExtensions
 	{
 		for (int i = 0, l = aArray.Length; i < l; ++i) aArray[i] = aValue;
 	}
+
+	public static void ForEach<T>(this T[] aArray, Action<T> aAction)
+	{
+		for (int i = 0, l = aArray.Length; i < l; ++i) aAction(aArray[i]);
+	}
 }

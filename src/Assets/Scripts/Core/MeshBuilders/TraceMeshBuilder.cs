@@ -14,7 +14,7 @@ public static class TraceMeshBuilder
 
 		aUp.Normalize();
 
-		var meshBuilder = new MeshBuilder((4 * aSegmentPts.Count), 3 * 3 * 2 * (aSegmentPts.Count - 1), supportUV: false, supportNormals: false);
+		var meshBuilder = new MeshBuilder((4 * aSegmentPts.Count), 3 * 3 * 2 * (aSegmentPts.Count - 1));
 
 		float lengthFromStart = 0;
 		for (int i = 0, l = aSegmentPts.Count; i < l; i++)
@@ -86,7 +86,7 @@ public static class TraceMeshBuilder
 
 		aUp.Normalize();
 
-		var meshBuilder = new MeshBuilder((4 * aSegmentPts.Count), 2 * 3 * 2 * (aSegmentPts.Count - 1), supportUV: false, supportNormals: false);
+		var meshBuilder = new MeshBuilder((4 * aSegmentPts.Count), 2 * 3 * 2 * (aSegmentPts.Count - 1));
 
 		for (int i = 0, l = aSegmentPts.Count; i < l; i++)
 		{
@@ -150,7 +150,7 @@ public static class TraceMeshBuilder
 
 		aUp.Normalize();
 
-		var meshBuilder = new MeshBuilder((2 * aSegmentPts.Count), 1 * 3 * 2 * (aSegmentPts.Count - 1), supportUV: false, supportNormals: false);
+		var meshBuilder = new MeshBuilder((2 * aSegmentPts.Count), 1 * 3 * 2 * (aSegmentPts.Count - 1));
 
 		float lengthFromStart = 0;
 		for (int i = 0, l = aSegmentPts.Count; i < l; i++)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using UnityEngine;
 
@@ -287,7 +288,7 @@ public static class WireMeshBuilder
 		if (aSegmentPts == null || aSegmentPts.Count < 2 || aDiameter <= 0f || aNumCircleDivisions <= 0)
 			throw new ArgumentException();
 
-		var meshBuilder = new MeshBuilder((aNumCircleDivisions + 1) * (aSegmentPts.Count + (noCaps ? 2 : 0)) + (noCaps ? 2 : 0), 3 * (2 * aNumCircleDivisions * (aSegmentPts.Count - 1) + (noCaps ? 2 * aNumCircleDivisions : 0)), supportUV: false, supportNormals: false);
+		var meshBuilder = new MeshBuilder((aNumCircleDivisions + 1) * (aSegmentPts.Count + (noCaps ? 2 : 0)) + (noCaps ? 2 : 0), 3 * (2 * aNumCircleDivisions * (aSegmentPts.Count - 1) + (noCaps ? 2 * aNumCircleDivisions : 0)));
 
 		int vertCount = 0;
 		Quaternion lastRotation = Quaternion.identity;

@@ -47,7 +47,7 @@ public class IntroToDetonatorBox : GameScriptBehaviour {
         while(true) {
             DetonationBox.State state = DetonationBox.CurrentState;
 
-            if(state == DetonationBox.State.LockedOff || state == DetonationBox.State.Disarmed) {
+            if(state == DetonationBox.State.Off || state == DetonationBox.State.Disarmed) {
                 ret = WinLoseState.Win;
                 break;
             } else if(state == DetonationBox.State.Detonated) {

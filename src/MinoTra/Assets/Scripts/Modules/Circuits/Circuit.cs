@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public delegate void SimpleHandler();
+
 public class Circuit : MonoBehaviour
 {
     public event SimpleHandler BeginOfTick;

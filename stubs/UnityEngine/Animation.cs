@@ -1,0 +1,109 @@
+// Stand-in for Unity's Animator: keeps parameters and layer weights as state; the host may attach animation events.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        private Dictionary<string, bool> _Bools = new Dictionary<string, bool>();
+        private Dictionary<string, int> _Ints = new Dictionary<string, int>();
+        private Dictionary<string, float> _Floats = new Dictionary<string, float>();
+        private Dictionary<string, int> _TriggerCounts = new Dictionary<string, int>();
+        private List<string> _Triggers = new List<string>();
+        private Dictionary<int, float> _LayerWeights = new Dictionary<int, float>();
+        private Dictionary<string, List<Action>> _Events = new Dictionary<string, List<Action>>();
+
+        public bool GetBool(string name)
+        {
+            return _Bools.TryGetValue(name, out var v) && v;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            _Bools[name] = value;
+            if (value && !was)
+            {
+                Fire(name);
+            }
+        }
+
+        public int GetInteger(string name)
+        {
+            return _Ints.TryGetValue(name, out var v) ? v : 0;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            _Ints[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return _Floats.TryGetValue(name, out var v) ? v : 0f;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            _Floats[name] = value;
+        }
+
+        public void SetTrigger(string name)
+        {
+            _TriggerCounts[name] = TriggerSetCount(name) + 1;
+            if (!_Triggers.Contains(name))
+            {
+                _Triggers.Add(name);
+            }
+            Fire(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            _Triggers.Remove(name);
+        }
+
+        public float GetLayerWeight(int layerIndex)
+        {
+            return _LayerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            _LayerWeights[layerIndex] = weight;
+        }
+
+        public bool IsTriggerSet(string name)
+        {
+            return _Triggers.Contains(name);
+        }
+
+        public int TriggerSetCount(string name)
+        {
+            return _TriggerCounts.TryGetValue(name, out var n) ? n : 0;
+        }
+
+        public IReadOnlyList<string> setTriggers { get { return _Triggers; } }
+
+        public void AddAnimationEvent(string parameter, Action action)
+        {
+            if (!_Events.TryGetValue(parameter, out var list))
+            {
+                _Events[parameter] = list = new List<Action>();
+            }
+            list.Add(action);
+        }
+
+        private void Fire(string parameter)
+        {
+            if (isActiveAndEnabled && _Events.TryGetValue(parameter, out var list))
+            {
+                foreach (var action in list.ToArray())
+                {
+                    action();
+                }
+            }
+        }
+    }
+}
