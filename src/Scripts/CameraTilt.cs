@@ -11,7 +11,7 @@ public class CameraTilt : MonoBehaviour {
         Vector3 startEuler = transform.localEulerAngles;
         float startTime = Time.time;
         while (Time.time < startTime + _StartBlendDuration) {
-            Vector3 targetEuler = ComputeTargetEuler();
+            Vector3 targetEuler = ComputeTargetEuler() + startEuler;
             float percent = (Time.time - startTime) / _StartBlendDuration;
             float xDelta = Mathf.DeltaAngle(startEuler.x, targetEuler.x);
             float yDelta = Mathf.DeltaAngle(startEuler.y, targetEuler.y);

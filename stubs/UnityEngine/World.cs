@@ -31,6 +31,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (var go in objects)
+            {
+                go.destroyed = true; // a new world: references kept from the old one (static singletons) compare equal to null
+                go.components.ForEach(c => c.destroyed = true);
+            }
             objects.Clear();
             loadedScenes.Clear();
             buildOrder.Clear();

@@ -90,7 +90,30 @@ public class SegmentsBuilder : MonoBehaviour
 
     public void UpdateSegments(bool force = false)
     {
-        Debug.LogError("UpdateSegments() should be called only in editor");
+        var link = GetComponent<DirectLinkBase>();
+        var startPoint = transform.InverseTransformPoint(link.InputConnectors[0].position);
+        var endPoint = transform.InverseTransformPoint(link.OutputConnectors[0].position);
+        var routingPoints = new Vector3[_RoutingPointsRoot.childCount];
+        for (int i = 0; i < routingPoints.Length; i++) routingPoints[i] = transform.InverseTransformPoint(_RoutingPointsRoot.GetChild(i).position);
+        if (!force && startPoint == _CachedStartPoint && endPoint == _CachedEndPoint && _CachedRoutingPoints != null && _CachedRoutingPoints.SequenceEqual(routingPoints))
+        {
+            return;
+        }
+        _CachedStartPoint = startPoint;
+        _CachedEndPoint = endPoint;
+        _CachedRoutingPoints = routingPoints;
+        if (link is Wire)
+        {
+            Instantiate3dWire(startPoint, endPoint, routingPoints, link.Circuit.transform, _WireParameters.MaxSegmentLength, !DisableColliderGeneration);
+        }
+        else if (_SegmentPrefab != null)
+        {
+            InstantiateSegments(startPoint, endPoint, Array.ConvertAll(routingPoints, p => (Vector2)p), link.Circuit.transform);
+        }
+        else
+        {
+            Instantiate3dTrace(startPoint, endPoint, routingPoints, link.Circuit.transform, !DisableColliderGeneration);
+        }
     }
 
     Vector3 CorrectTracePoint(Vector3 aPoint, Transform aRefTransf)
@@ -131,6 +154,7 @@ public class SegmentsBuilder : MonoBehaviour
         Transform meshTransf = transform.Find(aTransfName);
         if (meshTransf != null)
         {
+            Destroy(meshTransf.gameObject);
         }
     }
 

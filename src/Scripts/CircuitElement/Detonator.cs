@@ -77,6 +77,6 @@ public class Detonator : PartBase
             ret = Detonated || !Powered;
         }
 
-        winLoseAction((Detonated == true) ? WinLoseState.Win : WinLoseState.Lose);
+        winLoseAction((Detonated == true) ? WinLoseState.Lose : WinLoseState.Win);
     }
 }

@@ -427,7 +427,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
         var win = winLose == WinLoseState.Win;
         if (win)
         {
-          _FurthestLevelIndex = CurrentLevel.LevelIndex + 1;
+          _FurthestLevelIndex = Mathf.Max(_FurthestLevelIndex, CurrentLevel.LevelIndex + 1);
           PlayerPrefs.SetInt("Furthest Level Index", _FurthestLevelIndex);
         }
 

@@ -49,6 +49,27 @@ public class CellPhone : PartBase
         return Circuit.Heartbeats && _CurrentState == State.Boom;
     }
 
+    void OnSignalTriggered()
+    {
+        ProcessInputState(new InputState());
+    }
+
+    private void OnEnable()
+    {
+        if(Application.isPlaying)
+        {
+            Circuit.SignalTriggered += OnSignalTriggered;
+        }
+    }
+
+    private void OnDisable()
+    {
+        if(Application.isPlaying && Circuit != null)
+        {
+            Circuit.SignalTriggered -= OnSignalTriggered;
+        }
+    }
+
     protected override void Start()
     {
         base.Start();
