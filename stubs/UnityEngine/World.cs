@@ -62,7 +62,15 @@ namespace UnityEngine
         internal static object Send(Component c, string name)
         {
             var method = Method(c.GetType(), name);
-            return method != null ? method.Invoke(c, null) : null;
+            try
+            {
+                return method != null ? method.Invoke(c, null) : null;
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogError(e.InnerException); // Unity logs a script's exception and carries on with the frame
+                return null;
+            }
         }
 
         internal static void SendToBehaviours(GameObject go, string name)
@@ -372,7 +380,7 @@ namespace UnityEngine
                     copy.Add(e.Key, Clone(e.Value, map));
                 return copy;
             }
-            if (type.IsValueType || type.IsSerializable)
+            if (type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false))
             {
                 var copy = RuntimeHelpers.GetUninitializedObject(type);
                 if (!type.IsValueType)
