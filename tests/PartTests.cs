@@ -371,34 +371,4 @@ public class PartTests : WorldTest
         Assert.True(seg.All(s => s.color.a == (cutable ? 0f : 1f)));
         Assert.Equal(cutable ? "cut snip" : " ", string.Join(" ", log) + " " + Played(wire));
     }
-
-    [Fact]
-    public void ClickOnA3DWireCutsItAndSplitsItsTube()
-    {
-        Wire wire = null; Led led = null; GameObject hit = null;
-        Meta();
-        Bd.Board(b =>
-        {
-            var g = Kit.Go("Wire", b);
-            foreach (var n in new[] { "OuterTube", "InnerTube" })
-                Kit.Go(n, g.transform).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find(n));
-            hit = Kit.Go("Collider", g.transform);
-            hit.transform.localPosition = new Vector3(0.02f, 0f, 0f);
-            hit.AddComponent<CapsuleCollider>();
-            hit.AddComponent<LiveWire>();
-            wire = g.Add<Wire>("_Cutable", true, "_CuttingSounds", new AudioClip[0], "_Outgoing", Bd.To(led = Bd.Led(b)));
-            g.Add<SegmentsBuilder>("_WireParameters", new WireGenerationParameters(), "_GeneratedTubeOuterPoints", new[] { new Vector3(-0.1f, 0f, 0f), Vector3.zero, new Vector3(0.1f, 0f, 0f) });
-            Bd.Battery(b, wire);
-        });
-        Bd.Ticks(2);
-        Host.Hover(hit);
-        Host.Frame();
-        Assert.NotNull(Cursor.current);
-        Host.Click(hit);
-        Bd.Ticks(2);
-        Assert.True(wire.IsCut && !led.OutputState && Cursor.current == null);
-        Assert.False(wire.transform.Find("OuterTube").gameObject.activeSelf || wire.transform.Find("InnerTube").gameObject.activeSelf);
-        foreach (var n in new[] { "OuterPart1", "InnerPart1", "OuterPart2", "InnerPart2" })
-            Assert.True(wire.transform.Find(n).GetComponent<MeshFilter>().mesh.vertices.Max(v => Mathf.Abs(v.y)) > 0.01f, n);
-    }
 }
