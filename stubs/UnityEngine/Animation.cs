@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         private Dictionary<string, bool> _Bools = new Dictionary<string, bool>();
         private Dictionary<string, int> _Ints = new Dictionary<string, int>();
-        private Dictionary<string, float> _Floats = new Dictionary<string, float>();
         private Dictionary<string, int> _TriggerCounts = new Dictionary<string, int>();
-        private List<string> _Triggers = new List<string>();
         private Dictionary<int, float> _LayerWeights = new Dictionary<int, float>();
         private Dictionary<string, List<Action>> _Events = new Dictionary<string, List<Action>>();
 
@@ -39,34 +37,10 @@ namespace UnityEngine
             _Ints[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return _Floats.TryGetValue(name, out var v) ? v : 0f;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            _Floats[name] = value;
-        }
-
         public void SetTrigger(string name)
         {
             _TriggerCounts[name] = TriggerSetCount(name) + 1;
-            if (!_Triggers.Contains(name))
-            {
-                _Triggers.Add(name);
-            }
             Fire(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            _Triggers.Remove(name);
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return _LayerWeights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;
         }
 
         public void SetLayerWeight(int layerIndex, float weight)
@@ -74,17 +48,10 @@ namespace UnityEngine
             _LayerWeights[layerIndex] = weight;
         }
 
-        public bool IsTriggerSet(string name)
-        {
-            return _Triggers.Contains(name);
-        }
-
         public int TriggerSetCount(string name)
         {
             return _TriggerCounts.TryGetValue(name, out var n) ? n : 0;
         }
-
-        public IReadOnlyList<string> setTriggers { get { return _Triggers; } }
 
         public void AddAnimationEvent(string parameter, Action action)
         {

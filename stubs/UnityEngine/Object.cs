@@ -186,8 +186,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
 
-        public void StopAllCoroutines() { World.StopCoroutines(this); }
-
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -215,6 +213,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

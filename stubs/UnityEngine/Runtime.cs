@@ -163,8 +163,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneAt(int index) { return new Scene { record = World.loadedScenes[index] }; }
 
-        public static Scene GetActiveScene() { return new Scene { record = World.activeScene }; }
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded)
