@@ -174,14 +174,29 @@ public class GeometryTests : WorldTest
         Assert.NotNull(sb.transform.Find(SegmentsBuilder.CurrentMeshName));
     }
 
-    [Fact]
-    public void G4_TraceFromSegmentPrefab()
+    // A link placed off the board's origin: segments follow start (0, 0), routing point (0.15, 0.09) and end (0.25, 0.05) on the board.
+    [Theory, InlineData(false), InlineData(true)]
+    public void G4_SegmentsOnTheirPathRebuiltInPlace(bool isWire)
     {
-        var sb = Board<Trace>(0.2f, Bend, "_SegmentPrefab", new GameObject("Seg", typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+        var prefab = new GameObject("Seg", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+        Action<GameObject> moved = link => { link.transform.localPosition = V(0.05f, 0.05f); Bend(link); };
+        var sb = isWire ? Board<Wire>(0.2f, moved, "_SegmentPrefab", prefab) : Board<Trace>(0.2f, moved, "_SegmentPrefab", prefab);
         sb.UpdateSegments(true);
+        sb.UpdateSegments(true);
+        Host.Frame();
         var segments = sb.transform.Find("Segments");
         Assert.Equal(6, segments.childCount);
-        Assert.Equal(0.05f, ((RectTransform)segments.GetChild(0)).sizeDelta.x, 4);
+        Assert.Equal(new Vector2(0.075f, 0.006f), ((RectTransform)segments.GetChild(0)).sizeDelta);
+        Assert.True(Vector3.Distance(V(0.0375f, 0), segments.GetChild(0).position) < 1e-4f);
+        Assert.True(Vector3.Distance(V(0.225f, 0.05f), segments.GetChild(5).position) < 1e-4f);
+        if (!isWire)
+            return;
+        var wire = sb.GetComponent<Wire>();
+        wire.Cutable = true;
+        Host.Click(segments.GetChild(2).gameObject);
+        Host.Frame();
+        Assert.True(wire.IsCut);
+        Assert.Equal(0f, segments.GetChild(2).GetComponent<UnityEngine.UI.Image>().color.a);
     }
 
     [Fact]

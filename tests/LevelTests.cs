@@ -195,10 +195,10 @@ public class LevelTests : WorldTest
     [InlineData(typeof(WiresIntro), "ok4 RedWire GreenWire YellowWire BlueWire ok")]
     [InlineData(typeof(XORAsInverter), "ok4 TheSwitch ok2")]
     [InlineData(typeof(CutWireXORBomb), "RedWire say3 RedWire")]
-    [InlineData(typeof(CutWireXORBomb), "say3 YellowWire")]
-    public void TutorialsWaitForThePlayer(Type s, string tokens, string says = null)
+    [InlineData(typeof(CutWireXORBomb), "say3 YellowWire", null, "lose")]
+    public void TutorialsWaitForThePlayer(Type s, string tokens, string says = null, string result = "win")
     {
-        Play(s, tokens, "win", 2f);
+        Play(s, tokens, result, 2f);
         if (says != null)
             Assert.StartsWith(says, said.Last());
         bool disarmed = tokens.EndsWith("RedWire");
@@ -222,6 +222,18 @@ public class LevelTests : WorldTest
         Host.Click(Host.Find("MainUI/LoseScreen/Replay"));
         Run("ok11 Disarm ok", 0.5f);
         Assert.StartsWith("Good Job!", said.Last());
+    }
+
+    [Fact]
+    public void IntroToDetonatorBoxInCaptureModeWaitsForThePins()
+    {
+        Start(typeof(IntroToDetonatorBox), false);
+        Host.PressKey(KeyCode.F12);
+        Host.Click(Host.Find("MainUI/MainMenu/Menu/NewGame"));
+        Host.Wait(1f);
+        Run("Disarm", 3f);
+        Host.Wait(2f);
+        Assert.Equal("win", Result());
     }
 
     [Theory, InlineData(typeof(EdgeBomb1)), InlineData(typeof(EdgeBomb2)), InlineData(typeof(EdgeBomb3)), InlineData(typeof(IntroToEdgeDetector))]

@@ -244,14 +244,15 @@ public class PartTests : WorldTest
     [InlineData(true)]
     public void DetonatorSparksWhenPoweredAndItsPinIsOn(bool cutPower)
     {
-        Switch on = null, fire = null; Detonator det = null; WinLoseState? result = null;
+        Switch on = null, fire = null; Detonator det = null; WinLoseState? result = null; Led o = null;
         Bd.Board(b =>
         {
             Led p = Bd.Led(b), d = Bd.Led(b);
+            o = Bd.Led(b);
             Bd.Battery(b, Bd.Pin(b, Bd.To(on = Bd.Switch(b, p)), Bd.To(fire = Bd.Switch(b, d))));
             var g = Kit.Go("Detonator", b);
             g.AddComponent<AudioSource>().clip = Clip("fizzle");
-            det = g.Add<Detonator>("_PowerLed", p, "_DetonateLed", d, "_Dud", true);
+            det = g.Add<Detonator>("_PowerLed", p, "_DetonateLed", d, "_Dud", true, "_Outgoing", Bd.To(o));
         });
         Host.Frame();
         det.WaitUntilDisarmedOrDetonated(r => result = r);
@@ -261,10 +262,10 @@ public class PartTests : WorldTest
         Host.Click(cutPower ? on.gameObject : fire.gameObject);
         Bd.Ticks(2);
         Assert.Equal(cutPower ? WinLoseState.Win : WinLoseState.Lose, result);
-        Assert.Equal(!cutPower, det.Detonated && det.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(!cutPower, det.Detonated && det.GetComponent<AudioSource>().isPlaying && o.OutputState);
         Host.Click(fire.gameObject);
         Bd.Ticks(2);
-        Assert.Equal(!cutPower, det.Detonated && !det.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(!cutPower, det.Detonated && !det.GetComponent<AudioSource>().isPlaying && !o.OutputState);
     }
 
     [Theory]
@@ -274,18 +275,19 @@ public class PartTests : WorldTest
     [InlineData("...", DetonationBox.State.Detonated, WinLoseState.Lose, "PowerUp Beep Beep")]
     public void DetonationBoxEndsByItsLedsPowerOrTime(string act, DetonationBox.State end, WinLoseState result, string sounds)
     {
-        var p = new ControlablePin[3]; Switch sw = null; DetonationBox box = null; WinLoseState? got = null;
+        var p = new ControlablePin[3]; Switch sw = null; DetonationBox box = null; WinLoseState? got = null; Led o = null;
         Meta();
         Bd.Board(b =>
         {
             var leds = new[] { Bd.Led(b), Bd.Led(b), Bd.Led(b), Bd.Led(b) };
+            o = Bd.Led(b);
             for (int i = 0; i < 3; i++) p[i] = Bd.Part<ControlablePin>(b, "_Outgoing", Bd.To(leds[i + 1]));
             Bd.Battery(b, sw = Bd.Switch(b, leds[0], true));
             var g = Kit.Go("DetonationBox", b);
             g.AddComponent<Animator>();
             g.AddComponent<AudioSource>();
             box = g.Add<DetonationBox>("_Duration", 3, "_PowerLed", leds[0], "_DisarmLeds", new[] { leds[1], leds[2] }, "_DetonateLed", leds[3], "_Timer", Bd.Part<TextMesh>(g.transform),
-                "_PowerUp", Clip("PowerUp"), "_Beep", Clip("Beep"), "_DisarmBeep", Clip("DisarmBeep"), "_TurnOffBeeps", Clip("TurnOffBeeps"));
+                "_PowerUp", Clip("PowerUp"), "_Beep", Clip("Beep"), "_DisarmBeep", Clip("DisarmBeep"), "_TurnOffBeeps", Clip("TurnOffBeeps"), "_Outgoing", Bd.To(o));
         });
         Host.Frame();
         box.WaitUntilDisarmedOrDetonated(r => got = r);
@@ -298,7 +300,7 @@ public class PartTests : WorldTest
         Host.Wait(3f);
         Assert.Equal(end, box.CurrentState);
         Assert.Equal(result, got);
-        Assert.Equal(end == DetonationBox.State.Detonated, anim.GetBool("Power") && anim.GetBool("Armed"));
+        Assert.Equal(end == DetonationBox.State.Detonated, anim.GetBool("Power") && anim.GetBool("Armed") && o.OutputState);
         Assert.Equal(sounds, Played(box));
     }
 

@@ -102,13 +102,15 @@ public class SegmentsBuilder : MonoBehaviour
         _CachedStartPoint = startPoint;
         _CachedEndPoint = endPoint;
         _CachedRoutingPoints = routingPoints;
-        if (link is Wire)
+        if (_SegmentPrefab != null)
+        {
+            var board = link.Circuit.transform;
+            Converter<Vector3, Vector2> onBoard = p => board.InverseTransformPoint(transform.TransformPoint(p));
+            InstantiateSegments(onBoard(startPoint), onBoard(endPoint), Array.ConvertAll(routingPoints, onBoard), board);
+        }
+        else if (link is Wire)
         {
             Instantiate3dWire(startPoint, endPoint, routingPoints, link.Circuit.transform, _WireParameters.MaxSegmentLength, !DisableColliderGeneration);
-        }
-        else if (_SegmentPrefab != null)
-        {
-            InstantiateSegments(startPoint, endPoint, Array.ConvertAll(routingPoints, p => (Vector2)p), link.Circuit.transform);
         }
         else
         {
@@ -466,8 +468,12 @@ public class SegmentsBuilder : MonoBehaviour
             segmentsRoot = new GameObject(name).transform;
             segmentsRoot.SetParent(transform, false);
         }
+        else
+        {
+            segmentsRoot.DestroyChildren(false);
+        }
 
-        for (int i = 0, count = _CachedRoutingPoints.Length; i <= count; ++i)
+        for (int i = 0, count = aRoutingPoints.Length; i <= count; ++i)
         {
             Vector2 s;
             if (i == 0)
@@ -476,7 +482,7 @@ public class SegmentsBuilder : MonoBehaviour
             }
             else
             {
-                s = _CachedRoutingPoints[i - 1];
+                s = aRoutingPoints[i - 1];
             }
             Vector2 e;
             if (i == count)
@@ -485,7 +491,7 @@ public class SegmentsBuilder : MonoBehaviour
             }
             else
             {
-                e = _CachedRoutingPoints[i];
+                e = aRoutingPoints[i];
             }
 
             Instantiate3Segments(segmentsRoot, s, e, aRefTransf);

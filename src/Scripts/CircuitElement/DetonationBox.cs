@@ -72,6 +72,27 @@ public class DetonationBox : PartBase
 
     #region unity callbacks
 
+    void OnSignalTriggered()
+    {
+        ProcessInputState(new InputState());
+    }
+
+    private void OnEnable()
+    {
+        if(Application.isPlaying)
+        {
+            Circuit.SignalTriggered += OnSignalTriggered;
+        }
+    }
+
+    private void OnDisable()
+    {
+        if(Application.isPlaying && Circuit != null)
+        {
+            Circuit.SignalTriggered -= OnSignalTriggered;
+        }
+    }
+
     protected override void Start()
     {
         _Animator    = GetComponent<Animator>();

@@ -57,6 +57,27 @@ public class Detonator : PartBase
         return _SendSpark;
     }
 
+    void OnSignalTriggered()
+    {
+        ProcessInputState(new InputState());
+    }
+
+    private void OnEnable()
+    {
+        if(Application.isPlaying)
+        {
+            Circuit.SignalTriggered += OnSignalTriggered;
+        }
+    }
+
+    private void OnDisable()
+    {
+        if(Application.isPlaying && Circuit != null)
+        {
+            Circuit.SignalTriggered -= OnSignalTriggered;
+        }
+    }
+
     public Coroutine WaitUntilDisarmedOrDetonated(Action<WinLoseState> winLoseAction)
     {
         return StartCoroutine(WaitUntilDisarmedOrDetonatedCr(winLoseAction));

@@ -42,6 +42,10 @@ public class IntroToDetonatorBox : GameScriptBehaviour {
         BatterySquare.Hide();
         yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Go ahead, try to disarm the bomb!", "Ok");
 
+        while(DetonationBox.CurrentState != DetonationBox.State.CountingDown) {
+            yield return null;
+        }
+
         WinLoseState ret = WinLoseState.Lose;
 
         while(true) {
