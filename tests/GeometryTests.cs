@@ -106,6 +106,8 @@ public class GeometryTests : WorldTest
         Assert.Empty(uv2.Vertices);
         var copy = new MeshBuilder(mesh, 2f, 3f, 4f);
         Assert.Equal((V(3, 1), One, V(2, 2)), (copy.Vertices[3], copy.UVs[0], (Vector3)copy.UV2s[0]));
+        copy.AddVert(V(0, 0), V(0, 0), One, One, c);
+        new MeshBuilder(new MeshBuilder(4, 6).Flush()).AddVert(V(0, 0), V(0, 0), One);
         plain.AddQuad(0, 1, 2, 3);
         Assert.Equal(4, plain.Tris.Count);
     }
@@ -256,8 +258,12 @@ public class GeometryTests : WorldTest
         Assert.Throws<ArgumentException>(() => WireMeshBuilder.GeneratePoints(one, 1f));
         BezierSpline.GetCurveControlPoints(new[] { V(0, 0), V(3, 3) }, out var c1, out var c2);
         Assert.Equal((V(1, 1), V(2, 2)), (c1.Single(), c2.Single()));
-        var sb = WireBoard(0.2f, null, 1f);
+        var sb = WireBoard(0.2f);
         sb.UpdateSegments(true);
+        Assert.NotNull(sb.InnerTube);
+        Host.Set(sb, "_WireParameters", new WireGenerationParameters { InnerMaterial = Mat("I"), InnerVisibleLength = 1f });
+        sb.UpdateSegments(true);
+        Host.Frame();
         Assert.Null(sb.InnerTube);
         Assert.Null(sb.GeneratedTubeInnerPoints);
         Assert.Equal(0.2f, sb.GeneratedTubeOuterPoints.Last().x, 4);

@@ -135,7 +135,7 @@ public class PresentationTests : WorldTest
             button.interactable = interactable;
             Frame(() => { Host.Hover(button.gameObject); Host.Leave(button.gameObject); Host.Click(button.gameObject); });
         }
-        Assert.Equal(new[] { clips[0], clips[1], clips[2], clips[2] }, button.GetComponent<AudioSource>().playedClips);
+        Assert.Equal(new[] { clips[0], clips[1], clips[2] }, button.GetComponent<AudioSource>().playedClips);
 
         Frame(() => Host.Hover(level.gameObject));
         Assert.True(anims[0].GetBool("Visible") && anims[1].GetBool("Visible"));

@@ -186,6 +186,8 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
 
+        public void StopAllCoroutines() { World.StopCoroutines(this); }
+
         public static void print(object message) { Debug.Log(message); }
     }
 

@@ -156,7 +156,8 @@ public class SegmentsBuilder : MonoBehaviour
         Transform meshTransf = transform.Find(aTransfName);
         if (meshTransf != null)
         {
-            Destroy(meshTransf.gameObject);
+            if (Application.isPlaying) { Destroy(meshTransf.gameObject); }
+            else { DestroyImmediate(meshTransf.gameObject); }
         }
     }
 
@@ -259,7 +260,7 @@ public class SegmentsBuilder : MonoBehaviour
             DestroyMeshGO(CurrentMeshName);
         }
 
-        tubeTransf.DestroyChildren(false);
+        tubeTransf.DestroyChildren(!Application.isPlaying);
         if (aGenerateColliders)
         {
             CreateColliders(tubeTransf, pts, 1,
@@ -418,7 +419,7 @@ public class SegmentsBuilder : MonoBehaviour
         Mesh mesh = WireMeshBuilder.GenerateMesh(outerPts, _WireParameters.Diameter, _WireParameters.NumDivisions, false);
         var tubeTransf = AttachMeshToGO(_OuterTubeName, mesh, _TraceMaterial, innerTubePoints != null);
 
-        tubeTransf.DestroyChildren(false);
+        tubeTransf.DestroyChildren(!Application.isPlaying);
         if (aGenerateColliders)
         {
             CreateColliders(tubeTransf, outerPts, 3,
@@ -437,6 +438,10 @@ public class SegmentsBuilder : MonoBehaviour
         {
             mesh = WireMeshBuilder.GenerateMesh(pts, _WireParameters.InnerDiameter, _WireParameters.NumDivisions, false);
             AttachMeshToGO(_InnerTubeName, mesh, _WireParameters.InnerMaterial);
+        }
+        else
+        {
+            DestroyMeshGO(_InnerTubeName);
         }
 
         _GeneratedTubeOuterPoints = outerPts;
@@ -470,7 +475,7 @@ public class SegmentsBuilder : MonoBehaviour
         }
         else
         {
-            segmentsRoot.DestroyChildren(false);
+            segmentsRoot.DestroyChildren(!Application.isPlaying);
         }
 
         for (int i = 0, count = aRoutingPoints.Length; i <= count; ++i)

@@ -156,6 +156,11 @@ public class DetonationBox : PartBase
                             }
                         }
 
+                        if (_State == State.Detonated)
+                        {
+                            break;
+                        }
+
                         if (!_SelfPowered && !_PowerLed.OutputState)
                         {
                             _Animator.SetBool("Power", false);

@@ -240,6 +240,7 @@ public class Timer : PartBase
 	{
 		_State = TimerState.Init;
 		_OutputState = false;
+		StopAllCoroutines();
 		StartCoroutine( InitTimerCr() );
 	}
 

@@ -377,6 +377,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
     _MainUI.LevelSelectMenuDisappear();
     _MainUI.MainMenuDisappear(); // This has to be done after the scene is loaded.
     _MainUI.PauseMenuDisappear();
+    IsPaused = false;
     _MainUI.HideWinScreen();
     _MainUI.HideLoseScreen();
     _MainUI.HideReadyScreen();
@@ -454,6 +455,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
     yield return _MainUI.BackgroundAppear();
 
     _MainUI.PauseMenuDisappear();
+    IsPaused = false;
     _MainUI.HideWinScreen();
     _MainUI.HideLoseScreen();
     

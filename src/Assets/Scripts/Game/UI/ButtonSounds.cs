@@ -31,6 +31,7 @@ public class ButtonSounds : MonoBehaviour, IPointerEnterHandler, IPointerDownHan
     }
 
     public void OnPointerDown(PointerEventData ped) {
-        _AudioSource.PlayOneShot(ClickSound);
+        if (_Button.IsInteractable() && ClickSound != null)
+            _AudioSource.PlayOneShot(ClickSound);
     }
 }

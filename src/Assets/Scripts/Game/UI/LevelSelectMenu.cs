@@ -62,6 +62,7 @@ public class LevelSelectMenu : MonoBehaviour {
     }
 
     public void ClearLevelButtons() {
+        StopAllCoroutines();
         for (int i = 0; i < _Grid.transform.childCount; i++) {
             Transform child = _Grid.transform.GetChild(i);
             Destroy(child.gameObject);

@@ -136,6 +136,13 @@ public class NinePatch : MonoBehaviour
     {
       meshFilter = gameObject.AddComponent<MeshFilter>();
     }
+    else
+    {
+      if (Application.isPlaying)
+        Object.Destroy(meshFilter.sharedMesh);
+      else
+        Object.DestroyImmediate(meshFilter.sharedMesh);
+    }
 
     meshFilter.mesh = msh;
 
@@ -149,9 +156,12 @@ public class NinePatch : MonoBehaviour
     {
       renderer = gameObject.AddComponent<MeshRenderer>();
     }
-    else
+    else if (renderer.sharedMaterial != _material)
     {
-      Object.Destroy(renderer.sharedMaterial);
+      if (Application.isPlaying)
+        Object.Destroy(renderer.sharedMaterial);
+      else
+        Object.DestroyImmediate(renderer.sharedMaterial);
     }
 
     renderer.sharedMaterial = newMaterial;

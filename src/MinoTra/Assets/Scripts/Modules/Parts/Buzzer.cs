@@ -57,6 +57,7 @@ public class Buzzer : PartBase
         if(Application.isPlaying)
         {
             Circuit.EndOfTick += OnEndOfTick;
+            Circuit.OnDeactivateHeartbeats += OnDeactivateHeartbeats;
         }
     }
 
@@ -65,6 +66,7 @@ public class Buzzer : PartBase
         if(Application.isPlaying)
         {
             Circuit.EndOfTick -= OnEndOfTick;
+            Circuit.OnDeactivateHeartbeats -= OnDeactivateHeartbeats;
         }
     }
 
@@ -74,7 +76,6 @@ public class Buzzer : PartBase
 
         if(Application.isPlaying)
         {
-            Circuit.OnDeactivateHeartbeats += OnDeactivateHeartbeats;
         }
     }
 

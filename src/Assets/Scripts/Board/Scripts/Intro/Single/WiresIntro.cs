@@ -21,7 +21,8 @@ public class WiresIntro : GameScriptBehaviour
 
     IEnumerator RunScriptCr(System.Action<WinLoseState> winLoseCallback)
     {
-        Traces.ForEach(t => t.ShowCurrent = false);
+        if(!MetaGame.Instance.ShowCurrent)
+            Traces.ForEach(t => t.ShowCurrent = false);
 
         Board.Heartbeats = true; // If bombs aren't ticking, it's not a bomb.
 
@@ -41,7 +42,8 @@ public class WiresIntro : GameScriptBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        Traces.ForEach(t => t.ShowCurrent = false);
+        if(!MetaGame.Instance.ShowCurrent)
+            Traces.ForEach(t => t.ShowCurrent = false);
 
         yield return MainUI.Instance.TutorialBox.ShowModal(BottomMarker, "Excellent, but remember, just because you CAN cut a wire, doesn't mean you always should, especially because you can not un-cut a wire.", "Next >>");
 
