@@ -34,9 +34,9 @@ public class GeometryTests : WorldTest
 
     static void Bend(GameObject link) { Kit.Go("R", link.transform.Find("Routing")).transform.localPosition = V(0.1f, 0.04f); }
 
-    static SegmentsBuilder WireBoard(float endX, Action<GameObject> more = null, float innerLength = .02f)
+    static SegmentsBuilder WireBoard(float endX, Action<GameObject> more = null)
     {
-        var sb = Board<Wire>(endX, more, "_WireParameters", new WireGenerationParameters { InnerMaterial = Mat("I"), InnerVisibleLength = innerLength });
+        var sb = Board<Wire>(endX, more, "_WireParameters", new WireGenerationParameters { InnerMaterial = Mat("I"), InnerVisibleLength = .02f });
         sb.GetComponent<Wire>().Cutable = true;
         return sb;
     }
