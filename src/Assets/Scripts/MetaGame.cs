@@ -83,7 +83,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
   public static void InsureLoaded()
   {
     var sceneCount = SceneManager.sceneCount;
-    bool sceneNotLoaded = !Enumerable.Any(Enumerable.Range(0, sceneCount), i => SceneManager.GetSceneAt(i).name == SceneName);
+    bool sceneNotLoaded = !Enumerable.Range(0, sceneCount).Any(i => SceneManager.GetSceneAt(i).name == SceneName);
     if (sceneNotLoaded)
     {
       SceneManager.LoadScene(SceneName, LoadSceneMode.Additive);
@@ -370,7 +370,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
 
     SetCurrentLevelScript();
 
-    MonoBehaviourSingleton<CameraManager>.Instance.Blur(true);
+    CameraManager.Instance.Blur(true);
 
     SceneManager.SetActiveScene(SceneManager.GetSceneAt(1));
 
@@ -393,7 +393,7 @@ public class MetaGame : MonoBehaviourSingleton<MetaGame>
       SwitchToCurrentLevelTrack();
     }
 
-    MonoBehaviourSingleton<CameraManager>.Instance.Blur(false);
+    CameraManager.Instance.Blur(false);
 
     if (_ShowCurrent)
     {

@@ -147,7 +147,7 @@ public class DetonationBox : PartBase
                             else
                             {
                                 // Beep
-                                if (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode)
+                                if (!MetaGame.Instance.CaptureMode)
                                 {
                                     _AudioSource.PlayOneShot(_Beep);
                                 }

@@ -194,7 +194,7 @@ public class Timer : PartBase
 			{
 				var audioSource = GetComponent<AudioSource>();
 				var clip = _BeepSounds[ UnityEngine.Random.Range( 0, _BeepSounds.Length ) ];
-                if (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode)
+                if (!MetaGame.Instance.CaptureMode)
 				{
 		            audioSource.PlayOneShot(clip);
 				}
@@ -215,7 +215,7 @@ public class Timer : PartBase
 				var audioSource = GetComponent<AudioSource>();
 				var clip = _BeepSounds[ UnityEngine.Random.Range( 0, _BeepSounds.Length ) ];
 
-                if (!MonoBehaviourSingleton<MetaGame>.Instance.CaptureMode)
+                if (!MetaGame.Instance.CaptureMode)
 				{
 					audioSource.PlayOneShot(clip);
 				}

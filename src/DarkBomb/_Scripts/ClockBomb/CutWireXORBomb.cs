@@ -40,9 +40,9 @@ public class CutWireXORBomb : GameScriptBehaviour {
     private IEnumerator CutWireAfterExplanation() {
         Wire.Cutable = false;
         yield return new WaitForSeconds(2f);
-        yield return MonoBehaviourSingleton<MainUI>.Instance.FBIGuyDialogBox.Say("This is strange, there doesn't seem to be a way to DISARM this bomb...", true, null, MainUI.DialogBoxLocation.Right);
-        yield return MonoBehaviourSingleton<MainUI>.Instance.FBIGuyDialogBox.Say("Wait, I think you can cut one of those wires!", true);
-        yield return MonoBehaviourSingleton<MainUI>.Instance.FBIGuyDialogBox.Say("Be careful, cut the wrong wire and we're toast!", true);
+        yield return MainUI.Instance.FBIGuyDialogBox.Say("This is strange, there doesn't seem to be a way to DISARM this bomb...", true, null, MainUI.DialogBoxLocation.Right);
+        yield return MainUI.Instance.FBIGuyDialogBox.Say("Wait, I think you can cut one of those wires!", true);
+        yield return MainUI.Instance.FBIGuyDialogBox.Say("Be careful, cut the wrong wire and we're toast!", true);
         Wire.Cutable = true;
     }
 }

@@ -17,33 +17,33 @@ public class ANDGatesIntro : GameScriptBehaviour {
     }
 
     private IEnumerator RunScriptCr(Action<WinLoseState> winLoseCallback) {
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = false);
         }
 
         Board.Heartbeats = true;
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(ANDMarker,"Alright, let's look at our first Logic Gate!" ,"Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(ANDMarker,"Alright, let's look at our first Logic Gate!" ,"Next >>");
         ANDBox.Show();
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(ANDMarker,"This red component here is an AND gate.");    
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(ANDMarker ,"The AND gate only lets current flow through if BOTH inputs have current flowing in.");    
+        yield return MainUI.Instance.TutorialBox.ShowModal(ANDMarker,"This red component here is an AND gate.");    
+        yield return MainUI.Instance.TutorialBox.ShowModal(ANDMarker ,"The AND gate only lets current flow through if BOTH inputs have current flowing in.");    
         
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = true);
         }
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(ANDMarker,"Try for yourself!");       
+        yield return MainUI.Instance.TutorialBox.ShowModal(ANDMarker,"Try for yourself!");       
 
         while(!Buzzer.OutputState) {
             yield return null;
         }
         yield return new WaitForSeconds(3f);
 
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = false);
         }
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMarker ,"Great, you're ready to do some work!");        
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMarker ,"Great, you're ready to do some work!");        
         winLoseCallback(WinLoseState.Win);
     }
 }

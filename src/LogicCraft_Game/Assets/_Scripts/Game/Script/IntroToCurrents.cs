@@ -19,23 +19,23 @@ public class IntroToCurrents : GameScriptBehaviour {
 
     private IEnumerator RunScriptCr(Action<WinLoseState> winLoseCallback) {
         Board.Heartbeats = true;
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Welcome to the Academy! Let's jump right in and review the basic of electronics!", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Welcome to the Academy! Let's jump right in and review the basic of electronics!", "Next >>");
         
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = true);
         }
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMessageMarker, "Electrical current flows from circuit to circuit, like water.", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMessageMarker, "Electrical current flows from circuit to circuit, like water.", "Next >>");
         BatterySquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMessageMarker, "BATTERIES are current sources, they will always supply current to connected components.", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMessageMarker, "BATTERIES are current sources, they will always supply current to connected components.", "Next >>");
         SwitchSquare.Show();
         BatterySquare.Hide();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMessageMarker, "SWITCHES can control the flow of current" , "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMessageMarker, "SWITCHES can control the flow of current" , "Next >>");
         BuzzerSquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMessageMarker, "This SWITCH is preventing the current from reaching the BUZZER");        
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMessageMarker, "Try flipping the SWITCH to allow the current to flow to the BUZZER!" ,"Ok");
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMessageMarker, "This SWITCH is preventing the current from reaching the BUZZER");        
+        yield return MainUI.Instance.TutorialBox.ShowModal(BottomMessageMarker, "Try flipping the SWITCH to allow the current to flow to the BUZZER!" ,"Ok");
 
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = false);
         }
 
@@ -47,14 +47,14 @@ public class IntroToCurrents : GameScriptBehaviour {
         }
         yield return new WaitForSeconds(0.5f);
 
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = true);
         }
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Great! The current now flows to the BUZZER, as you can painfully hear!");
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Now turn the SWITCH off again so we can continue!", "Ok");
+        yield return MainUI.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Great! The current now flows to the BUZZER, as you can painfully hear!");
+        yield return MainUI.Instance.TutorialBox.ShowModal(WelcomeMessageMarker, "Now turn the SWITCH off again so we can continue!", "Ok");
 
-        if(!MonoBehaviourSingleton<MetaGame>.Instance.ShowCurrent) {
+        if(!MetaGame.Instance.ShowCurrent) {
             Traces.ForEach( t => t.ShowCurrent = false);
         }
 

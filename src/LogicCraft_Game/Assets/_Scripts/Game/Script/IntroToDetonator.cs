@@ -20,9 +20,9 @@ public class IntroToDetonator : GameScriptBehaviour {
         Traces.ForEach(t => t.ShowCurrent = true);
         Square.Show();
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(Marker ,"This is a simple DETONATOR!" ,"Next >>");
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(Marker, "When powered, it will send a spark down the line as soon as the detonate pin is activated.", "Next >>");        
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(Marker, "Let's wait for the TIMER to finish!", "Next >>"); 
+        yield return MainUI.Instance.TutorialBox.ShowModal(Marker ,"This is a simple DETONATOR!" ,"Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(Marker, "When powered, it will send a spark down the line as soon as the detonate pin is activated.", "Next >>");        
+        yield return MainUI.Instance.TutorialBox.ShowModal(Marker, "Let's wait for the TIMER to finish!", "Next >>"); 
         
         Square.Hide();
 
@@ -32,7 +32,7 @@ public class IntroToDetonator : GameScriptBehaviour {
 
         yield return new WaitForSeconds(0.5f);
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(Marker, "If this was a real bomb, we'd be dead. Let's try to avoid that!", "Ok");
+        yield return MainUI.Instance.TutorialBox.ShowModal(Marker, "If this was a real bomb, we'd be dead. Let's try to avoid that!", "Ok");
         winLoseCallback(WinLoseState.Win);
     }
 }

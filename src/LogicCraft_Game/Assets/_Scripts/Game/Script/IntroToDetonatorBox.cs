@@ -21,26 +21,26 @@ public class IntroToDetonatorBox : GameScriptBehaviour {
     private IEnumerator RunScriptCr(Action<WinLoseState> winLoseCallback) {
         Board.Heartbeats = true;
 
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Oh my god! What is this? It looks dangerous!", "Next >>");
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "This box is some kind of detonation controller", "Next >>");
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "You have to DISARM it before the timer runs out!", "Next >>");        
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Don't worry though, there is plenty of time on the clock for us to go over how it works.","Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "Oh my god! What is this? It looks dangerous!", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "This box is some kind of detonation controller", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "You have to DISARM it before the timer runs out!", "Next >>");        
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "Don't worry though, there is plenty of time on the clock for us to go over how it works.","Next >>");
         LedsSquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Look! This device has 4 pins. 1 Power pin, 1 Detonate Pin, and two Disarm pins.", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "Look! This device has 4 pins. 1 Power pin, 1 Detonate Pin, and two Disarm pins.", "Next >>");
         LedsSquare.Hide();
         DetonateSquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Be careful! This Detonation Pin will trigger the bomb immediatly!", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "Be careful! This Detonation Pin will trigger the bomb immediatly!", "Next >>");
         DetonateSquare.Hide();
         DisarmSquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "To disarm it, you need to activate pin A AND pin B", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "To disarm it, you need to activate pin A AND pin B", "Next >>");
         DisarmSquare.Hide();
         PowerSquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "You could also cut the power altogether, but that's not possible in this case...", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "You could also cut the power altogether, but that's not possible in this case...", "Next >>");
         BatterySquare.Show();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "... because the power pin is connected directly to the battery!", "Next >>");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "... because the power pin is connected directly to the battery!", "Next >>");
         PowerSquare.Hide();
         BatterySquare.Hide();
-        yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(DetonatorMarker, "Go ahead, try to disarm the bomb!", "Ok");
+        yield return MainUI.Instance.TutorialBox.ShowModal(DetonatorMarker, "Go ahead, try to disarm the bomb!", "Ok");
 
         while(DetonationBox.CurrentState != DetonationBox.State.CountingDown) {
             yield return null;
@@ -63,10 +63,10 @@ public class IntroToDetonatorBox : GameScriptBehaviour {
         }
 
         if(ret == WinLoseState.Win) {
-            if(MonoBehaviourSingleton<MetaGame>.Instance.CurrentLevel.Attempts > 1) {
-                yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMarker, "Good Job! Just remember to always check the detonate pin.", "Next >>");
+            if(MetaGame.Instance.CurrentLevel.Attempts > 1) {
+                yield return MainUI.Instance.TutorialBox.ShowModal(BottomMarker, "Good Job! Just remember to always check the detonate pin.", "Next >>");
             } else {
-                yield return MonoBehaviourSingleton<MainUI>.Instance.TutorialBox.ShowModal(BottomMarker, "Fantastic! You didn't fall in the trap, we all get to live!", "Next >>");
+                yield return MainUI.Instance.TutorialBox.ShowModal(BottomMarker, "Fantastic! You didn't fall in the trap, we all get to live!", "Next >>");
             }
         } else {
             if(DetonationBox.Seconds == 0) {
