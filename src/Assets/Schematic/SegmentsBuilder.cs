@@ -283,7 +283,7 @@ public class SegmentsBuilder : MonoBehaviour
         Vector3[] pts;
         if (aRoutingPoints.Length == 0)
         {
-            int pointCount = 1 + (int)Mathf.CeilToInt(Vector3.Distance(aStartPoint, aEndPoint) / aMaxSegmentLength);
+            int pointCount = 1 + Mathf.CeilToInt(Vector3.Distance(aStartPoint, aEndPoint) / aMaxSegmentLength);
             pts = new Vector3[pointCount];
             for (int i = 0; i < pointCount; ++i)
             {
@@ -317,7 +317,7 @@ public class SegmentsBuilder : MonoBehaviour
                 var startSegmentLength = Vector3.Distance(pts[startPointIndex], pts[startPointIndex + 1]);
                 if (startSegmentLength > 0.2f * _WireParameters.EndingsRadius)
                 {
-                    var segments = (int)Mathf.CeilToInt(startSegmentLength / (0.2f * _WireParameters.EndingsRadius));
+                    var segments = Mathf.CeilToInt(startSegmentLength / (0.2f * _WireParameters.EndingsRadius));
 
                     var newSegments = new Vector3[segments];
                     var startDir = Vector3.Normalize(pts[startPointIndex + 1] - pts[startPointIndex]);
@@ -344,7 +344,7 @@ public class SegmentsBuilder : MonoBehaviour
                 var startSegmentLength = Vector3.Distance(pts[startPointIndex], pts[startPointIndex - 1]);
                 if (startSegmentLength > 0.2f * _WireParameters.EndingsRadius)
                 {
-                    var segments = (int)Mathf.CeilToInt(startSegmentLength / (0.2f * _WireParameters.EndingsRadius));
+                    var segments = Mathf.CeilToInt(startSegmentLength / (0.2f * _WireParameters.EndingsRadius));
 
                     var newSegments = new Vector3[segments];
                     var startDir = Vector3.Normalize(pts[startPointIndex] - pts[startPointIndex - 1]);

@@ -89,7 +89,7 @@ public class Wire : DirectLinkBase
 			// Make each button appear like one whole wire.
 			var clickEvent = new Button.ButtonClickedEvent();
 			var segmentImage = button.GetComponent<Image>();
-			( ( UnityEvent )clickEvent ).AddListener( () => 
+			clickEvent.AddListener( () => 
 		    {
 				if (Cut())
 				{

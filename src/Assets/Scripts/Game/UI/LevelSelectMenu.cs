@@ -79,8 +79,7 @@ public class LevelSelectMenu : MonoBehaviour {
         int endIndex = Mathf.Min((_CurrentPage + 1) * _MaxCountPerPage, MetaGame.Instance.LevelCount);
 
         for (int i = startIndex; i < endIndex; i++) {
-            GameObject imageObj = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, _Grid.transform) as GameObject;
-            Image image = imageObj.GetComponent<Image>();
+            GameObject imageObj = Instantiate(_LevelButtonPrefab, Vector3.zero, Quaternion.identity, _Grid.transform);
             LevelSelectImage levelSelectImage = imageObj.GetComponent<LevelSelectImage>();
 
             levelSelectImage.Level = MetaGame.Instance.GetLevel(i);

@@ -139,7 +139,7 @@ public class Accumulator : PartBase
                 var pos = _BarsRoot.GetChild(i)
                                 .localPosition;
 
-                pos.y = ((_TotalBarHeight + _BarsSpacing) / _TotalBarCount) * (i - 0.5f * ((float)_TotalBarCount - 1f));
+                pos.y = ((_TotalBarHeight + _BarsSpacing) / _TotalBarCount) * (i - 0.5f * (_TotalBarCount - 1f));
 
                 _BarsRoot.GetChild(i)
                          .localPosition = pos;
@@ -147,7 +147,7 @@ public class Accumulator : PartBase
                 var scale = _BarsRoot.GetChild(i)
                                  .localScale;
 
-                scale.y = (_TotalBarHeight / (float)_TotalBarCount) - _BarsSpacing;
+                scale.y = (_TotalBarHeight / _TotalBarCount) - _BarsSpacing;
 
                 _BarsRoot.GetChild(i)
                          .localScale = scale;
