@@ -68,7 +68,7 @@ public class Timer : PartBase
 
 	private bool _OutputState;
 
-	private int _TimeLeftBackingField;
+	private int _TimeLeft;
 
     public static int MinTimerTime
     {
@@ -106,17 +106,17 @@ public class Timer : PartBase
 
 	public int TimeLeft
 	{
-		get { return _TimeLeftBackingField; }
+		get { return _TimeLeft; }
 		private set
 		{
-			_TimeLeftBackingField = value;
+			_TimeLeft = value;
 			if( _TimerText != null )
 			{
                 if (_ShortDisplay)
-                    _TimerText.text = _TimeLeftBackingField.ToString("D2");
+                    _TimerText.text = _TimeLeft.ToString("D2");
                 else
 				{
-					var span = System.TimeSpan.FromSeconds( _TimeLeftBackingField );
+					var span = System.TimeSpan.FromSeconds( _TimeLeft );
 					_TimerText.text = span.Minutes.ToString( "D2" ) + ":" + span.Seconds.ToString( "D2" );
 				}
 			}
