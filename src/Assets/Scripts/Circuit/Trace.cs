@@ -31,7 +31,7 @@ public class Trace : DirectLinkBase
 	protected override void Start ()
 	{
 		base.Start ();
-		var currentMeshObj = transform.FindChild( "CurrentMesh" );
+		var currentMeshObj = transform.FindChild( SegmentsBuilder.CurrentMeshName );
 		if (currentMeshObj != null)
 		{
 			currentMeshObj.gameObject.SetActive( false );
